@@ -31,6 +31,7 @@ namespace VALVAFEN.CAD
                 {
                     Thread.Sleep(2000);
                     _application = (AcadApplication)Marshal.GetActiveObject(proId);
+                    _initialized = _application != null;
                     if (_application != null) 
                     return;
                 }

@@ -89,8 +89,8 @@ namespace Autodesk.AutoCAD.Interop.Common
             return Add(new AcadArc { Radius = radius, StartAngle = startAngle, EndAngle = endAngle }, center);
         }
 
-        public AcadPolyline AddPolyline(object verticesList) { return Add(new AcadPolyline { Coordinates = verticesList }); }
-        public AcadMLine AddMLine(object vertexList) { return Add(new AcadMLine { Coordinates = vertexList }); }
+        public AcadPolyline AddPolyline(object verticesList) { return Add(new AcadPolyline(), AcadPolyline.Vertices(verticesList).ToArray()); }
+        public AcadMLine AddMLine(object vertexList) { return Add(new AcadMLine(), AcadPolyline.Vertices(vertexList).ToArray()); }
 
         public AcadText AddText(string textString, object insertionPoint, double height)
         {

@@ -201,13 +201,13 @@ namespace Autodesk.AutoCAD.Interop.Common
         }
 
         /// <summary>Loads a linetype defined in a .lin file, where a line "*NAME,description" starts
-        /// each definition; a file name without a folder is looked for beside this assembly. A name
+        /// each definition; a file name without a folder is looked for in the calling program's folder. A name
         /// already loaded, or one the file lacks, throws.</summary>
         public void Load(string Name, string FileName)
         {
             if (Find(Name) != null)
                 throw new COMException("Duplicate record name: " + Name);
-            string path = Path.Combine(Path.GetDirectoryName(typeof(AcadLineTypes).Assembly.Location), FileName);
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FileName);
             string header = File.ReadAllLines(path).FirstOrDefault(l => l.StartsWith("*") && string.Equals(l.Substring(1).Split(',')[0].Trim(), Name, StringComparison.OrdinalIgnoreCase));
             if (header == null)
                 throw new COMException("Linetype " + Name + " not found in " + FileName);
