@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Autodesk.AutoCAD.Interop.Common;
 using Xunit;
+using static VALVAFEN.CAD.Tests.HelperFixture;
 
 namespace VALVAFEN.CAD.Tests
 {
@@ -120,13 +121,6 @@ namespace VALVAFEN.CAD.Tests
             Assert.Equal(0, cad.obj_Doc.ModelSpace.Count);
             Assert.True(File.Exists(Path.Combine(fixture.Dir, "next.dwg")));
             Assert.False(cad.SetTempDoc());
-        }
-
-        static void Near(double[] expected, object actual)
-        {
-            var a = (double[])actual;
-            for (int i = 0; i < expected.Length; i++)
-                Assert.Equal(expected[i], a[i], 6);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using Autodesk.AutoCAD.Interop.Common;
 using Xunit;
+using static VALVAFEN.CAD.Tests.HelperFixture;
 
 namespace VALVAFEN.CAD.Tests
 {
@@ -11,13 +12,6 @@ namespace VALVAFEN.CAD.Tests
         readonly AutoCadHelper cad;
 
         public DrawingTests(HelperFixture fixture) { cad = fixture.Cad; }
-
-        static void Near(double[] expected, object actual)
-        {
-            var a = (double[])actual;
-            for (int i = 0; i < expected.Length; i++)
-                Assert.Equal(expected[i], a[i], 6);
-        }
 
         [Fact]
         public void SetupLoadsLinetypesAndMakesTheTwoLayers()

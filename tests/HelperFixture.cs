@@ -28,5 +28,13 @@ namespace VALVAFEN.CAD.Tests
             Cad.Dispose();
             Directory.Delete(Dir, true);
         }
+
+        /// <summary>Asserts that the leading coordinates of a point array match, to six places.</summary>
+        public static void Near(double[] expected, object actual)
+        {
+            var a = (double[])actual;
+            for (int i = 0; i < expected.Length; i++)
+                Assert.Equal(expected[i], a[i], 6);
+        }
     }
 }
