@@ -1130,7 +1130,7 @@ namespace VALVAFEN.CAD
             // MoveBlock can then shift it.
             AcadEntity entit = entity as AcadEntity;
             AcadEntity newObj = (AcadEntity)entit.Copy();
-            AcadUCS usc= obj_Doc.UserCoordinateSystems.Item(0);
+            AcadUCS usc= obj_Doc.UserCoordinateSystems.Count > 0 ? obj_Doc.UserCoordinateSystems.Item(0) : null;
             
             return newObj;
         }
@@ -1404,7 +1404,7 @@ namespace VALVAFEN.CAD
             if (!isFirstMerge)
             {
                 table.SetCellFormat(0, 0, AcRowType.acDataRow.ToString());
-                table.UnmergeCells(0, 0, 0, columns);
+                table.UnmergeCells(0, 0, 0, columns - 1);
                 table.Update();
             }
             return table;
@@ -1669,7 +1669,7 @@ namespace VALVAFEN.CAD
             // or deleting.
             object Line1 = obj_Doc.ModelSpace.AddLine(new double[] { leftUpX, leftUpY, 0 }, new double[] { leftUpX + width, leftUpY, 0 });
             object Line2 = obj_Doc.ModelSpace.AddLine(new double[] { leftUpX, leftUpY, 0 }, new double[] { leftUpX, leftUpY + height, 0 });
-            object Line3 = obj_Doc.ModelSpace.AddLine(new double[] { rightDownX, rightDownY, 0 }, new double[] { rightDownX - width, rightDownY + height, 0 });
+            object Line3 = obj_Doc.ModelSpace.AddLine(new double[] { rightDownX, rightDownY, 0 }, new double[] { rightDownX - width, rightDownY, 0 });
             object Line4 = obj_Doc.ModelSpace.AddLine(new double[] { rightDownX, rightDownY, 0 }, new double[] { rightDownX, rightDownY - height, 0 });
             object[] objects = new object[] { Line1, Line2, Line3, Line4 };
 

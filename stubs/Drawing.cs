@@ -237,11 +237,12 @@ namespace Autodesk.AutoCAD.Interop.Common
         public string Name { get; private set; }
     }
 
-    /// <summary>The named coordinate systems; drawings here come with one, World.</summary>
+    /// <summary>The named coordinate systems; a new drawing has none, and Item throws for an index past the end.</summary>
     public class AcadUCSs
     {
-        readonly List<AcadUCS> list = new List<AcadUCS> { new AcadUCS() };
+        readonly List<AcadUCS> list = new List<AcadUCS>();
         internal AcadUCSs() { }
+        public int Count { get { return list.Count; } }
         public AcadUCS Item(object index) { return list[Convert.ToInt32(index)]; }
     }
 

@@ -77,9 +77,11 @@ namespace Autodesk.AutoCAD.Interop.Common
             merges.Add(new[] { minRow, maxRow, minCol, maxCol });
         }
 
-        /// <summary>Undoes every merge that overlaps the range.</summary>
+        /// <summary>Undoes every merge that overlaps the range; a cell outside the table throws.</summary>
         public void UnmergeCells(int minRow, int maxRow, int minCol, int maxCol)
         {
+            At(minRow, minCol);
+            At(maxRow, maxCol);
             merges.RemoveAll(m => m[0] <= maxRow && minRow <= m[1] && m[2] <= maxCol && minCol <= m[3]);
         }
 

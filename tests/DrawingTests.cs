@@ -41,8 +41,9 @@ namespace VALVAFEN.CAD.Tests
             Assert.Equal(7, cad.obj_Doc.ModelSpace.Count - count);
             Assert.Equal("2M", ((AcadText)cad.obj_Doc.ModelSpace.Item(count + 6)).TextString);
 
-            var rectangle = (object[])cad.AddRectangle(0, 10, 20, 0, 20, 10);
-            Near(new double[] { 20, 10 }, ((AcadLine)rectangle[0]).EndPoint);
+            var rectangle = (object[])cad.AddRectangle(0, 0, 20, 10, 20, 10);
+            Near(new double[] { 20, 0 }, ((AcadLine)rectangle[0]).EndPoint);
+            Near(new double[] { 0, 10 }, ((AcadLine)rectangle[2]).EndPoint);
             Near(new double[] { 0, 1, 0, 2, 3, 0 }, ((AcadPolyline)cad.AddPolyline(new List<double> { 0, 1, 2, 3 }, 1)).Coordinates);
             Near(new double[] { 4, 5, 0, 6, 7, 0 }, ((AcadMLine)cad.AddMLine(new List<double> { 4, 5, 6, 7 })).Coordinates);
 
