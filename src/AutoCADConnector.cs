@@ -21,7 +21,7 @@ namespace VALVAFEN.CAD
         public AutoCADConnector(string proId)
         {
             string str = CADConfig.getPath();
-            Process.Start(str);
+            Process.Start(str)?.Dispose();
             // Ten tries, each after a two-second sleep, give about twenty seconds; lookup errors
             // are swallowed, so after all tries _application may still be null and the constructor
             // returns without error.

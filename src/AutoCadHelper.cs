@@ -318,9 +318,8 @@ namespace VALVAFEN.CAD
                     proId = "ObjectDBX.AxDbDocument.18";
                     ApptionProgid = "AutoCAD.Application.18";
                 }
-                // Every failure from here on is swallowed by the catch below, so the object can
-                // come out with obj_Acad or obj_Doc null, and callers have to check before
-                // drawing.
+                // Every failure from here on is rethrown by the catch below, so no helper comes
+                // out with obj_Acad or obj_Doc null.
                 cad = new AutoCADConnector(ApptionProgid);
 
                 obj_Acad = cad.Application;
@@ -334,6 +333,7 @@ namespace VALVAFEN.CAD
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -1641,7 +1641,7 @@ namespace VALVAFEN.CAD
         public void RenameBlockItemName(string oldName, string newName, String fileName = null)
         {
             // Item throws when oldName is absent, before the try is reached. A failed rename
-            // returns silently without saving; otherwise, with fileName given, the whole library
+            // is rethrown without saving; otherwise, with fileName given, the whole library
             // is saved to that file.
             AcadBlock block = DbxDoc.Blocks.Item(oldName);
             try
@@ -1650,7 +1650,7 @@ namespace VALVAFEN.CAD
             }
             catch (Exception ex)
             {
-                return;
+                throw;
             }
 
             if (null != fileName)

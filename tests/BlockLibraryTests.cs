@@ -18,7 +18,8 @@ namespace VALVAFEN.CAD.Tests
             cad = fixture.Cad;
         }
 
-        /// <summary>Draws allBlocks, saves it and renames its block to name in the saved library.</summary>
+        /// <summary>Draws allBlocks, saves it and renames its block to name in the saved library; each
+        /// test takes a name of its own, as the drawing keeps the blocks inserted before.</summary>
         string MakeLibrary(string name = "valve")
         {
             string library = Path.Combine(fixture.Dir, "library.dwg");
@@ -72,8 +73,8 @@ namespace VALVAFEN.CAD.Tests
         [Fact]
         public void BlockReferencesMoveExplodeAndScaleThroughSelectionSets()
         {
-            MakeLibrary();
-            var reference = (AcadBlockReference)cad.InsertBlock(100, 100, "valve");
+            MakeLibrary("cock");
+            var reference = (AcadBlockReference)cad.InsertBlock(100, 100, "cock");
             cad.MoveBlock(reference, 400, 100);
             Assert.Equal(new double[] { 400, 100, 0 }, cad.GetEntityCoord(reference));
             object[] parts = cad.Explode(reference);
@@ -94,7 +95,7 @@ namespace VALVAFEN.CAD.Tests
             cad.DbxDoc = null;
             Assert.Equal("Dwg文件未加载", Assert.Throws<Exception>(() => cad.InsertBlock(0, 0, "valve")).Message);
             Assert.Equal("打开图形失败", Assert.Throws<Exception>(() => cad.GetBlocksFromDwg(Path.Combine(fixture.Dir, "none.dwg"))).Message);
-            MakeLibrary();
+            MakeLibrary("plug");
             Assert.Equal("找不到图块：[pump]，请确认图库中存在！", Assert.Throws<Exception>(() => cad.InsertBlock(0, 0, "pump")).Message);
         }
 
