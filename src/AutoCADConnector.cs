@@ -20,8 +20,8 @@ namespace VALVAFEN.CAD
 
         public AutoCADConnector(string proId)
         {
-            string str = CADConfig.getPath();
-            Process.Start(str)?.Dispose();
+            string path = CADConfig.getPath();
+            Process.Start(path)?.Dispose();
             // Ten tries, each after a two-second sleep, give about twenty seconds; lookup errors
             // are swallowed, so after all tries _application may still be null and the constructor
             // returns without error.

@@ -33,11 +33,11 @@ namespace VALVAFEN.CAD
     {
         /// <summary>
         /// ProgID for the side-by-side database document created by GetBlocksFromDwg and
-        /// AddBlocksFromDwg; both constructors overwrite it in the same branch as ApptionProgid, so
+        /// AddBlocksFromDwg; both constructors overwrite it in the same branch as applicationProgId, so
         /// the two name the same numbered release.
         /// </summary>
         private String proId = "ObjectDBX.AxDbDocument.19";
-        private String ApptionProgid = "AutoCAD.Application.19";
+        private String applicationProgId = "AutoCAD.Application.19";
         /// <summary>
         /// Path of the template drawing given to the first constructor; when set, SaveAsAndNewDoc
         /// reopens this file after each save, and when null SaveAsAndNewDoc only saves.
@@ -194,14 +194,14 @@ namespace VALVAFEN.CAD
                     if (curCAD == CADType.CAD2014.ToString())
                     {
                         proId = "ObjectDBX.AxDbDocument.19";
-                        ApptionProgid = "AutoCAD.Application.19";
+                        applicationProgId = "AutoCAD.Application.19";
                     }
                     else
                     {
                         proId = "ObjectDBX.AxDbDocument.18";
-                        ApptionProgid = "AutoCAD.Application.18";
+                        applicationProgId = "AutoCAD.Application.18";
                     }
-                    cad = new AutoCADConnector(ApptionProgid);
+                    cad = new AutoCADConnector(applicationProgId);
                     obj_Acad = cad.Application;
                     // A null application means the connector reached no application of that
                     // ProgID; the exception thrown here lands in the catch below, which does not
@@ -221,7 +221,7 @@ namespace VALVAFEN.CAD
                     // add the document.
                     if (cad == null)
                     {
-                        cad = new AutoCADConnector(ApptionProgid);
+                        cad = new AutoCADConnector(applicationProgId);
                         Thread.Sleep(5000);
                         obj_Acad = cad.Application;
                     }
@@ -311,16 +311,16 @@ namespace VALVAFEN.CAD
                 if (curCAD == CADType.CAD2014.ToString())
                 {
                     proId = "ObjectDBX.AxDbDocument.19";
-                    ApptionProgid = "AutoCAD.Application.19";
+                    applicationProgId = "AutoCAD.Application.19";
                 }
                 else
                 {
                     proId = "ObjectDBX.AxDbDocument.18";
-                    ApptionProgid = "AutoCAD.Application.18";
+                    applicationProgId = "AutoCAD.Application.18";
                 }
                 // Every failure from here on is rethrown by the catch below, so no helper comes
                 // out with obj_Acad or obj_Doc null.
-                cad = new AutoCADConnector(ApptionProgid);
+                cad = new AutoCADConnector(applicationProgId);
 
                 obj_Acad = cad.Application;
                 obj_Doc = obj_Acad.Documents.Add(System.Reflection.Missing.Value);  //这一步非常慢
@@ -395,10 +395,10 @@ namespace VALVAFEN.CAD
             // The last character decides whether a separator is added: "C:\out" gives "C:\out\" +
             // docName + ".dwg", while "C:\out\" is used as is. An empty path makes Substring throw
             // before anything is created; a missing directory is created first.
-            String c_path = path.Substring(path.Length - 1, 1);
+            String lastChar = path.Substring(path.Length - 1, 1);
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
-            if (c_path != @"\")
+            if (lastChar != @"\")
             {
                 name = path + "\\" + docName + ".dwg";
             }
@@ -960,7 +960,7 @@ namespace VALVAFEN.CAD
         /// 添加线类型
         /// </summary>
         /// <param name="lineType"></param>
-        private void HasLineType(string lineType)
+        private void LoadLineTypeIfMissing(string lineType)
         {
             // Looks for lineType by exact, case-sensitive name among the document's linetypes and
             // loads it from acad.lin only when it is absent; a name that acad.lin lacks makes Load
@@ -994,7 +994,7 @@ namespace VALVAFEN.CAD
             if (line == null)
                 return cadObj;
 
-            HasLineType(lineType);
+            LoadLineTypeIfMissing(lineType);
 
             line.Linetype = lineType;
 
@@ -1117,8 +1117,8 @@ namespace VALVAFEN.CAD
             // red or 3 for green, and a non-entity object throws on the assignment.
             if (entity == null)
                 return;
-            AcadEntity entit = entity as AcadEntity;
-            entit.color = (ACAD_COLOR)colorIndex;
+            AcadEntity acadEntity = entity as AcadEntity;
+            acadEntity.color = (ACAD_COLOR)colorIndex;
         }
         /// <summary>
         ///  拷贝
@@ -1128,9 +1128,9 @@ namespace VALVAFEN.CAD
         {
             // Copy creates the duplicate in the same owner at the same place; MoveEntity or
             // MoveBlock can then shift it.
-            AcadEntity entit = entity as AcadEntity;
-            AcadEntity newObj = (AcadEntity)entit.Copy();
-            AcadUCS usc= obj_Doc.UserCoordinateSystems.Count > 0 ? obj_Doc.UserCoordinateSystems.Item(0) : null;
+            AcadEntity acadEntity = entity as AcadEntity;
+            AcadEntity newObj = (AcadEntity)acadEntity.Copy();
+            AcadUCS ucs = obj_Doc.UserCoordinateSystems.Count > 0 ? obj_Doc.UserCoordinateSystems.Item(0) : null;
             
             return newObj;
         }
@@ -1145,9 +1145,9 @@ namespace VALVAFEN.CAD
         {
             // Rotates in place about (baseX, baseY); the angle is in radians, so Math.PI turns a
             // shape half way round.
-            AcadEntity entit = entity as AcadEntity;
+            AcadEntity acadEntity = entity as AcadEntity;
 
-            entit.Rotate(new double[] { baseX, baseY, 0 }, angle);
+            acadEntity.Rotate(new double[] { baseX, baseY, 0 }, angle);
         }
 
 
@@ -1158,9 +1158,9 @@ namespace VALVAFEN.CAD
         /// </summary>
         public object Rolate(object entity, double baseX, double baseY, double angle)
         {
-            AcadEntity entit = entity as AcadEntity;
-            entit.Rotate(new double[] { baseX, baseY, 0 }, angle);
-            return entit;
+            AcadEntity acadEntity = entity as AcadEntity;
+            acadEntity.Rotate(new double[] { baseX, baseY, 0 }, angle);
+            return acadEntity;
         }
 
 
@@ -1179,13 +1179,13 @@ namespace VALVAFEN.CAD
             // The mirrored copy across the axis through the two points is created and returned;
             // with deleteSource the original is deleted afterwards, which has to follow the mirror
             // because the copy is made from it.
-            AcadEntity entit = entity as AcadEntity;
+            AcadEntity acadEntity = entity as AcadEntity;
 
-            var result = entit.Mirror(new double[] { pointX, pointY, 0 }, new double[] { point2X, point2Y, 0 });
+            var result = acadEntity.Mirror(new double[] { pointX, pointY, 0 }, new double[] { point2X, point2Y, 0 });
 
             if (deleteSource)
             {
-                entit.Delete();
+                acadEntity.Delete();
             }
 
             return result;
@@ -1198,8 +1198,8 @@ namespace VALVAFEN.CAD
         {
             // Uses fixed arguments: 30 objects, fill angle 10 and a zeroed array, the origin, as
             // center; the created copies are not returned.
-            AcadEntity entit = entity as AcadEntity;
-            entit.ArrayPolar( 30, 10, new double[3] );
+            AcadEntity acadEntity = entity as AcadEntity;
+            acadEntity.ArrayPolar( 30, 10, new double[3] );
         }
         /// <summary>
         /// 矩形
@@ -1215,8 +1215,8 @@ namespace VALVAFEN.CAD
         {
             // Copies the entity into a grid of rows, columns and levels with the given spacings;
             // the created copies are not returned.
-            AcadEntity entit = entity as AcadEntity;
-            entit.ArrayRectangular(NumberOfRows, NumberOfColumns, NumberOfLevels, DistBetweenRows, DistBetweenCols, DistBetweenLevels);
+            AcadEntity acadEntity = entity as AcadEntity;
+            acadEntity.ArrayRectangular(NumberOfRows, NumberOfColumns, NumberOfLevels, DistBetweenRows, DistBetweenCols, DistBetweenLevels);
         }
         /// <summary>
         /// 选择矩形框类的实体
@@ -1253,11 +1253,11 @@ namespace VALVAFEN.CAD
             // Halves every entity in the named set about the origin, so positions halve as well: a
             // point at (200, 100) moves to (100, 50).
             AcadSelectionSet selectionSet = obj_Doc.SelectionSets.Item(name);
-            double[] pointOfClus = { 0, 0, 0 };
+            double[] basePoint = { 0, 0, 0 };
             for (int i = 0; i < selectionSet.Count; i++)
             {
                 AcadEntity entity =selectionSet.Item(i);
-                entity.ScaleEntity(pointOfClus, 0.5);
+                entity.ScaleEntity(basePoint, 0.5);
             }
         }
 
@@ -1560,11 +1560,11 @@ namespace VALVAFEN.CAD
         {
             // Non-entities are ignored; scaleFactor multiplies distances from the base point, so
             // with base (0, 0) and factor 2 a point at (10, 5) goes to (20, 10).
-            AcadEntity entit = entity as AcadEntity;
-            if (null == entit)
+            AcadEntity acadEntity = entity as AcadEntity;
+            if (null == acadEntity)
                 return;
 
-            entit.ScaleEntity(new double[] { basePointX, basePointY, 0 }, scaleFactor);
+            acadEntity.ScaleEntity(new double[] { basePointX, basePointY, 0 }, scaleFactor);
         }
 
         /// <summary>
@@ -1828,9 +1828,9 @@ namespace VALVAFEN.CAD
                     SetCommonProperties(arc, tempArc, doc);
                     break;
                 case "AcDb2dPolyline":
-                    AcadPolyline plolyline = entity as AcadPolyline;
-                    AcadPolyline tempPlolyline = acadBlock.AddPolyline(plolyline.Coordinates);
-                    SetCommonProperties(plolyline, tempPlolyline, doc);
+                    AcadPolyline polyline = entity as AcadPolyline;
+                    AcadPolyline tempPolyline = acadBlock.AddPolyline(polyline.Coordinates);
+                    SetCommonProperties(polyline, tempPolyline, doc);
                     break;
                 default:
                     Debug.WriteLine(entity.EntityName);
