@@ -179,7 +179,7 @@ namespace VALVAFEN.CAD
                 //配置文件中获取当前的cad版本号
                 if (System.Configuration.ConfigurationSettings.AppSettings["CurrentCAD"] != null)
                 {
-                    String currentCAD = System.Configuration.ConfigurationSettings.AppSettings["CurrentCAD"].ToString();
+                    String currentCAD = System.Configuration.ConfigurationSettings.AppSettings["CurrentCAD"];
 
                     if (currentCAD != String.Empty)
                     {
@@ -298,7 +298,7 @@ namespace VALVAFEN.CAD
             //配置文件中获取当前的cad版本号
             if (System.Configuration.ConfigurationSettings.AppSettings["CurrentCAD"] != null)
             {
-                String currentCAD = System.Configuration.ConfigurationSettings.AppSettings["CurrentCAD"].ToString();
+                String currentCAD = System.Configuration.ConfigurationSettings.AppSettings["CurrentCAD"];
 
                 if (currentCAD != String.Empty)
                 {
@@ -431,7 +431,7 @@ namespace VALVAFEN.CAD
                 // Item throws when allBlocks does not exist yet, which the empty catch absorbs on
                 // a first call; tempBlock is cleared before Delete so that, however the try ends,
                 // the finally block is what assigns it.
-                tempBlock = obj_Doc.Blocks.Item(blockName); ;
+                tempBlock = obj_Doc.Blocks.Item(blockName);
                 AcadBlock temp = tempBlock;
                 tempBlock = null;
                 temp.Delete();
@@ -443,7 +443,7 @@ namespace VALVAFEN.CAD
                 // scale 1 and rotation 0, so coordinates given to the *ToBlock methods equal
                 // model-space coordinates.
                 tempBlock = obj_Doc.Blocks.Add(new double[3] { 0, 0, 0 }, blockName);
-                AcadBlockReference reference = obj_Doc.ModelSpace.InsertBlock(new double[3] { 0, 0, 0 }, "allBlocks", 1.0d, 1.0d, 1.0d, 0);
+                obj_Doc.ModelSpace.InsertBlock(new double[3] { 0, 0, 0 }, blockName, 1.0d, 1.0d, 1.0d, 0);
             }
         }
 
@@ -802,13 +802,11 @@ namespace VALVAFEN.CAD
                 // the message.
                 throw new Exception("找不到图块：[" + blockName + "]，请确认图库中存在！");
             }
-            object dd = acadblock.Origin;
             // The copy runs on every call, including calls for a block already copied earlier.
-            object obj = DbxDoc.CopyObjects(new AcadObject[] { (AcadObject)acadblock }, obj_Doc.Blocks, System.Reflection.Missing.Value);
+            DbxDoc.CopyObjects(new AcadObject[] { (AcadObject)acadblock }, obj_Doc.Blocks, System.Reflection.Missing.Value);
             double[] insPoint = new double[3] { x, y, 0 };
 
             AcadBlockReference blockRef = obj_Doc.ModelSpace.InsertBlock(insPoint, blockName, scaleX, scaleY, scaleZ, rotation);
-            object temp = blockRef.InsertionPoint;
             return blockRef;
         }
 
@@ -850,18 +848,15 @@ namespace VALVAFEN.CAD
             // at (x, y) whose block name is the DwgName string itself, so obj_Doc must hold a
             // definition of exactly that name by then.
             double[] pnt = { x, y, 0 };
-            object temp = null;//主要是想取得在当前图库文件内的所有图块
             if (DbxDoc == null)
             {
                 DbxDoc = (AxDbDocument)obj_Acad.GetInterfaceObject(proId);
 
             }
 
-            AxDbDocument dwg = (AxDbDocument)DbxDoc;
-            dwg.Open(DwgName);
+            DbxDoc.Open(DwgName);
             foreach (AcadBlock acadBlock in DbxDoc.Blocks)
             {
-                string name = acadBlock.Name;
                 DbxDoc.CopyObjects(new AcadObject[] { (AcadObject)acadBlock }, obj_Doc.Blocks, System.Reflection.Missing.Value);
             }
 
@@ -1080,8 +1075,6 @@ namespace VALVAFEN.CAD
             // is added to every point. Example: an entity at (100, 50) moved with (10, 20) ends at
             // (110, 70). A non-entity argument throws NullReferenceException.
             AcadEntity acadEntity = entity as AcadEntity;
-
-            AcadLine line = entity as AcadLine;
 
             double[] fromPoint = new double[3] { 0,0,0};
             double[] toPoint = new double[3] { x, y,0 };
@@ -1519,8 +1512,7 @@ namespace VALVAFEN.CAD
             //表格方向设置：top->to->bottom
             AcadTable table = objTabel as AcadTable;
 
-            // true maps to AcTableDirection value 0 and false to value 1.
-            table.FlowDirection = (AcTableDirection)(topToBottom == true ? 0 : 1);
+            table.FlowDirection = topToBottom ? AcTableDirection.acTableTopToBottom : AcTableDirection.acTableBottomToTop;
 
         }
 
@@ -1688,10 +1680,7 @@ namespace VALVAFEN.CAD
             // obj must be a block reference; the insertion point comes out as a three-element
             // double array, and a non-block argument throws at the property read.
             AcadBlockReference block = obj as AcadBlockReference;
-            object temp = block.InsertionPoint;
-            double[] objs = temp as double[];
-
-            return objs;
+            return block.InsertionPoint as double[];
         }
 
 
@@ -1704,7 +1693,7 @@ namespace VALVAFEN.CAD
         {
             // Opens filePath as another document and shows the application, but obj_Doc is left
             // unchanged, so the drawing methods keep targeting the previous document.
-            AcadDocument dwg = obj_Acad.Documents.Open(filePath);
+            obj_Acad.Documents.Open(filePath);
             Visible = true;
         }
 
@@ -1908,8 +1897,6 @@ namespace VALVAFEN.CAD
             dim.ArrowheadSize = 120;
             dim.PrimaryUnitsPrecision = AcDimPrecision.acDimPrecisionZero;
             dim.Update();
-            string styleName = dim.StyleName;
-            string oldStyle = obj_Doc.ActiveDimStyle.Name;
             return dim;
         }
 
@@ -1986,7 +1973,7 @@ namespace VALVAFEN.CAD
                 throw new Exception("找不到图块：[" + blockName + "]，请确认图库中存在！");
             }
 
-            object obj = DbxDoc.CopyObjects(new AcadObject[] { (AcadObject)acadblock }, obj_Doc.Blocks, System.Reflection.Missing.Value);
+            DbxDoc.CopyObjects(new AcadObject[] { (AcadObject)acadblock }, obj_Doc.Blocks, System.Reflection.Missing.Value);
 
             double[] insPoint = new double[3] { x, y, 0 };
 

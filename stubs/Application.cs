@@ -92,7 +92,6 @@ namespace Autodesk.AutoCAD.Interop
             this.documents = documents;
             Db = new Database(this);
             ActiveTextStyle = new AcadTextStyle();
-            ActiveDimStyle = new AcadDimStyle();
             SelectionSets = new AcadSelectionSets(this);
             ActiveSelectionSet = new AcadSelectionSet(this);
             UserCoordinateSystems = new AcadUCSs();
@@ -103,7 +102,6 @@ namespace Autodesk.AutoCAD.Interop
         public AcadLayers Layers { get { return Db.Layers; } }
         public AcadLineTypes Linetypes { get { return Db.Linetypes; } }
         public AcadTextStyle ActiveTextStyle { get; private set; }
-        public AcadDimStyle ActiveDimStyle { get; private set; }
         public AcadSelectionSets SelectionSets { get; private set; }
         public AcadSelectionSet ActiveSelectionSet { get; private set; }
         public AcadUCSs UserCoordinateSystems { get; private set; }

@@ -231,12 +231,6 @@ namespace Autodesk.AutoCAD.Interop.Common
         public void SetFont(string Typeface, bool Bold, bool Italic, int Charset, int PitchAndFamily) { this.Typeface = Typeface; }
     }
 
-    public class AcadDimStyle
-    {
-        internal AcadDimStyle() { Name = "Standard"; }
-        public string Name { get; private set; }
-    }
-
     /// <summary>The named coordinate systems; a new drawing has none, and Item throws for an index past the end.</summary>
     public class AcadUCSs
     {

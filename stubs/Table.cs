@@ -10,7 +10,7 @@ namespace Autodesk.AutoCAD.Interop.Common
 {
     public enum AcRowType { acDataRow = 1, acTitleRow = 2, acHeaderRow = 4 }
     public enum AcCellAlignment { acMiddleCenter = 5 }
-    public enum AcTableDirection { }
+    public enum AcTableDirection { acTableTopToBottom = 0, acTableBottomToTop = 1 }
 
     public class AcadTable : AcadEntity
     {
