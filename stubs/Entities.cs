@@ -280,7 +280,6 @@ namespace Autodesk.AutoCAD.Interop.Common
         {
             TextHeight = 2.5;
             ArrowheadSize = 2.5;
-            StyleName = "Standard";
             TextStyle = "Standard";
         }
 
@@ -289,12 +288,11 @@ namespace Autodesk.AutoCAD.Interop.Common
         public double ArrowheadSize { get; set; }
         public AcDimLUnits UnitsFormat { get; set; }
         public AcDimPrecision PrimaryUnitsPrecision { get; set; }
-        public string StyleName { get; set; }
         public string TextStyle { get; set; }
 
         internal override string[] Fields()
         {
-            return new[] { D(TextHeight), D(ArrowheadSize), ((int)UnitsFormat).ToString(), ((int)PrimaryUnitsPrecision).ToString(), StyleName, TextStyle };
+            return new[] { D(TextHeight), D(ArrowheadSize), ((int)UnitsFormat).ToString(), ((int)PrimaryUnitsPrecision).ToString(), TextStyle };
         }
 
         internal override void Fields(string[] f)
@@ -303,8 +301,7 @@ namespace Autodesk.AutoCAD.Interop.Common
             ArrowheadSize = D(f[1]);
             UnitsFormat = (AcDimLUnits)int.Parse(f[2]);
             PrimaryUnitsPrecision = (AcDimPrecision)int.Parse(f[3]);
-            StyleName = f[4];
-            TextStyle = f[5];
+            TextStyle = f[4];
         }
     }
 
